@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using System.Reflection;
+
+namespace Xmlawy
+{
+    public partial class BaseDataAccess : InterfaceDataAccess
+    {
+        private bool documentCreated;
+        private XElement records;
+        private XDocument document;
+        private bool isGenericInsert;
+        private EnumCommandType commandType;
+        private BaseDataObject objectToInsert;
+        private string objectToInsertInto;
+        private string objectToUpdate;
+        private string objectToSet;
+        private string objectToSetValue;
+        private string objectToCompare;
+        private string objectToCompareValue;
+        private string objectToDelete;
+        private string objectToSelect;
+        private string path = string.Empty;
+
+        public BaseDataAccess(string path, string rootElement)
+        {
+            this.path = path;
+            this.LoadXPage();
+
+            if (!this.documentCreated)
+            {
+                this.CreateXPage(rootElement);
+            }
+        }
+
+        public virtual string XmlString
+        {
+            get { return this.records.ToString(); }
+        }
+
+        protected string Path
+        {
+            get { return this.path; }
+            set { this.path = value; }
+        }
+
+        protected bool DocumentCreated
+        {
+            get { return this.documentCreated; }
+            set { this.documentCreated = value; }
+        }
+
+        protected XElement Records
+        {
+            get { return this.records; }
+            set { this.records = value; }
+        }
+
+        protected XDocument Document
+        {
+            get { return this.document; }
+            set { this.document = value; }
+        }
+
+        protected bool IsGenericInsert
+        {
+            get { return this.isGenericInsert; }
+            set { this.isGenericInsert = value; }
+        }
+
+        protected EnumCommandType CommandType
+        {
+            get { return this.commandType; }
+            set { this.commandType = value; }
+        }
+
+        protected BaseDataObject ObjectToInsert
+        {
+            get { return this.objectToInsert; }
+            set { this.objectToInsert = value; }
+        }
+
+        protected string ObjectToInsertInto
+        {
+            get { return this.objectToInsertInto; }
+            set { this.objectToInsertInto = value; }
+        }
+
+        protected string ObjectToUpdate
+        {
+            get { return this.objectToUpdate; }
+            set { this.objectToUpdate = value; }
+        }
+
+        protected string ObjectToSet
+        {
+            get { return this.objectToSet; }
+            set { this.objectToSet = value; }
+        }
+
+        protected string ObjectToSetValue
+        {
+            get { return this.objectToSetValue; }
+            set { this.objectToSetValue = value; }
+        }
+
+        protected string ObjectToCompare
+        {
+            get { return this.objectToCompare; }
+            set { this.objectToCompare = value; }
+        }
+
+        protected string ObjectToCompareValue
+        {
+            get { return this.objectToCompareValue; }
+            set { this.objectToCompareValue = value; }
+        }
+
+        protected string ObjectToDelete
+        {
+            get { return this.objectToDelete; }
+            set { this.objectToDelete = value; }
+        }
+
+        protected string ObjectToSelect
+        {
+            get { return this.objectToSelect; }
+            set { this.objectToSelect = value; }
+        }
+
+        public BaseDataAccess Insert(BaseDataObject dataObject)
+        {
+            this.commandType = EnumCommandType.Insert;
+            this.objectToInsert = dataObject;
+
+            return this;
+        }
+
+        public BaseDataAccess Insert<T>(T objectToInsert)
+            where T : class
+        {
+            this.commandType = EnumCommandType.Insert;
+            this.isGenericInsert = true;
+            List<BaseDataObject> tempChilds = new List<BaseDataObject>();
+
+            Type generic = objectToInsert.GetType();
+            PropertyInfo[] props = generic.GetProperties();
+
+            for (int i = 0; i < props.Length; i++)
+            {
+                if (props[i].PropertyType == typeof(int) || props[i].PropertyType == typeof(string))
+                {
+                    tempChilds.Add(new BaseDataObject(props[i].Name, props[i].GetValue(objectToInsert, null).ToString()));
+                }
+            }
+
+            BaseDataObject dataObject = new BaseDataObject(generic.Name, tempChilds);
+            this.objectToInsert = dataObject;
+
+            return this;
+        }
+
+        public BaseDataAccess Into(string nodeName)
+        {
+            this.objectToInsertInto = nodeName;
+
+            return this;
+        }
+
+        public BaseDataAccess Update(string nodeName)
+        {
+            this.commandType = EnumCommandType.Update;
+            this.objectToUpdate = nodeName;
+
+            return this;
+        }
+
+        public BaseDataAccess Set(string childNodeName)
+        {
+            this.objectToSet = childNodeName;
+
+            return this;
+        }
+
+        public BaseDataAccess EqualTo(string childNodeValue)
+        {
+            this.objectToSetValue = childNodeValue;
+
+            return this;
+        }
+
+        public BaseDataAccess Where(string childNodeName)
+        {
+            this.objectToCompare = childNodeName;
+
+            return this;
+        }
+
+        public BaseDataAccess IsEqualTo(string childNodeValue)
+        {
+            this.objectToCompareValue = childNodeValue;
+
+            return this;
+        }
+
+        public BaseDataAccess Delete(string nodeName)
+        {
+            this.commandType = EnumCommandType.Delete;
+            this.objectToDelete = nodeName;
+
+            return this;
+        }
+
+        public BaseDataAccess Select(string nodeName)
+        {
+            this.commandType = EnumCommandType.Select;
+            this.objectToSelect = nodeName;
+
+            return this;
+        }
+
+        public virtual bool Execute()
+        {
+            try
+            {
+                switch (this.commandType)
+                {
+                    case EnumCommandType.Insert:
+                        if (!string.IsNullOrEmpty(this.objectToInsertInto)
+                            && this.objectToInsert != null)
+                        {
+                            this.DoInsertInto(this.objectToInsertInto, this.objectToInsert);
+                        }
+                        else if (string.IsNullOrEmpty(this.objectToInsertInto)
+                            && this.objectToInsert != null)
+                        {
+                            this.DoInsert(this.objectToInsert);
+                        }
+
+                        break;
+                    case EnumCommandType.Update:
+                        this.DoUpdate();
+                        break;
+                    case EnumCommandType.Delete:
+                        this.DoDelete();
+                        break;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        protected void CreateXPage(string rootElement)
+        {
+            this.document = new XDocument();
+            this.document.Declaration = new XDeclaration("1.0", "utf-8", "yes");
+            this.records = new XElement(rootElement);
+            this.document.Add(this.records);
+            this.document.Save(this.path);
+            this.documentCreated = true;
+        }
+
+        protected void LoadXPage()
+        {
+            try
+            {
+                this.records = XElement.Load(this.path);
+                this.documentCreated = true;
+            }
+            catch
+            {
+                this.documentCreated = false;
+            }
+        }
+
+        private void DoInsert(BaseDataObject dataObject)
+        {
+            this.records.Add(GetElement(dataObject));
+            this.records.Save(this.path);
+        }
+
+        private void DoInsertInto(string parentNodeName, BaseDataObject dataObject)
+        {
+            IEnumerable<XElement> temp = from o in this.records.Elements(parentNodeName) select o;
+
+            foreach (XElement elem in temp.Elements())
+            {
+                elem.Add(GetElement(dataObject));
+            }
+
+            this.records.Save(this.path);
+        }
+
+        private XElement GetElement(BaseDataObject dataObject)
+        {
+            List<XAttribute> tempAttributes = new List<XAttribute>();
+
+            for (int i = 0; i < dataObject.Attributes.Count; i++)
+            {
+                tempAttributes.Add(new XAttribute(dataObject.Attributes[i].Name, dataObject.Attributes[i].Value));
+            }
+
+            List<XElement> tempChilds = new List<XElement>();
+
+            for (int i = 0; i < dataObject.Childs.Count; i++)
+            {
+                tempChilds.Add(GetElement(dataObject.Childs[i]));
+            }
+
+            XElement el = null;
+
+            if (tempChilds.Count > 0)
+            {
+                el = new XElement(dataObject.Name, tempAttributes.ToArray(), tempChilds.ToArray());
+            }
+            else
+            {
+                el = new XElement(dataObject.Name, dataObject.Value, tempAttributes.ToArray());
+            }
+
+            return el;
+        }
+
+        private void DoUpdate()
+        {
+            if (!string.IsNullOrEmpty(this.objectToUpdate)
+                && !string.IsNullOrEmpty(this.objectToSet)
+                && !string.IsNullOrEmpty(this.objectToSetValue)
+                && !string.IsNullOrEmpty(this.objectToCompare)
+                && !string.IsNullOrEmpty(this.objectToCompareValue))
+            {
+                IEnumerable<XElement> temp = from o in this.records.Elements(this.objectToUpdate) select o;
+
+                foreach (XElement element in temp)
+                {
+                    if (element.HasElements)
+                    {
+                        foreach (XElement elem in element.Elements())
+                        {
+                            if (elem.Name.LocalName == this.objectToCompare
+                                && elem.Value == this.objectToCompareValue
+                                && elem.Name.LocalName == this.objectToSet)
+                            {
+                                elem.SetValue(this.objectToSetValue);
+                            }
+                        }
+                    }
+                    else
+                    {
+                        if (element.Name.LocalName == this.objectToCompare
+                            && element.Value == this.objectToCompareValue)
+                        {
+                            element.SetValue(this.objectToSetValue);
+                        }
+                    }
+                }
+
+                this.records.Save(this.path);
+            }
+        }
+
+        private void DoDelete()
+        {
+            if (!string.IsNullOrEmpty(this.objectToDelete)
+                && !string.IsNullOrEmpty(this.objectToCompare)
+                && !string.IsNullOrEmpty(this.objectToCompareValue))
+            {
+                IEnumerable<XElement> selectedList = from o in this.records.Elements(this.objectToDelete) select o;
+
+                if (selectedList.ToList().Count < 1)
+                {
+                    return;
+                }
+
+                if (selectedList.ToList()[0].HasElements)
+                {
+                    selectedList = this.records.Elements(this.objectToDelete).Where(o => o.Element(this.objectToCompare).Value == this.objectToCompareValue);
+                }
+                else
+                {
+                    selectedList = this.records.Elements(this.objectToDelete).Where(o => o.Value == this.objectToCompareValue);
+                }
+
+                selectedList.Remove();
+                this.records.Save(this.path);
+            }
+            else if (!string.IsNullOrEmpty(this.objectToDelete))
+            {
+                IEnumerable<XElement> temp = from o in this.records.Elements(this.objectToDelete) select o;
+                temp.Remove();
+                this.records.Save(this.path);
+            }
+        }
+
+        private void FillChildObjects<T>(ref T parentDataObject, IEnumerable<XElement> root)
+            where T : BaseDataObject, new()
+        {
+            foreach (XElement element in root)
+            {
+                T tempDataObject = new T();
+                tempDataObject.Name = element.Name.LocalName;
+                List<XmlAttribute> tempAttributes = new List<XmlAttribute>();
+
+                if (element.HasAttributes)
+                {
+                    foreach (XAttribute xa in element.Attributes())
+                    {
+                        tempAttributes.Add(new XmlAttribute(xa.Name.LocalName, xa.Value));
+                    }
+                }
+
+                tempDataObject.Attributes = tempAttributes;
+
+                if (element.HasElements)
+                {
+                    this.FillChildObjects<T>(ref tempDataObject, element.Elements());
+                }
+                else
+                {
+                    tempDataObject.Value = element.Value;
+                }
+
+                parentDataObject.Childs.Add(tempDataObject);
+            }
+        }
+    }
+}

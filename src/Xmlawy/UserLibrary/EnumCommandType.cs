@@ -1,0 +1,10 @@
+namespace Xmlawy
+{
+    public enum EnumCommandType
+    {
+        Insert,
+        Select,
+        Update,
+        Delete
+    }
+}
