@@ -289,7 +289,7 @@ namespace Xmlawy
         {
             IEnumerable<XElement> temp = from o in this.records.Elements(parentNodeName) select o;
 
-            foreach (XElement elem in temp.Elements())
+            foreach (XElement elem in temp)
             {
                 elem.Add(GetElement(dataObject));
             }
@@ -343,8 +343,7 @@ namespace Xmlawy
                     {
                         foreach (XElement elem in element.Elements())
                         {
-                            if (elem.Name.LocalName == this.objectToCompare
-                                && elem.Value == this.objectToCompareValue
+                            if ((string)element.Element(this.objectToCompare) == this.objectToCompareValue
                                 && elem.Name.LocalName == this.objectToSet)
                             {
                                 elem.SetValue(this.objectToSetValue);
