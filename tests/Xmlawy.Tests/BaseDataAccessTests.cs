@@ -10,7 +10,7 @@ namespace Xmlawy.Tests
     {
         private const string Books = "<Library><Book><Title>Dune</Title><Year>1965</Year></Book><Book><Title>Emma</Title><Year>1815</Year></Book></Library>";
 
-        private readonly string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xml");
+        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
 
         public void Dispose()
         {
@@ -20,7 +20,7 @@ namespace Xmlawy.Tests
         [Fact]
         public void OpensAnExistingFileAsItIsAndCreatesANewOneWithTheRoot()
         {
-            BaseDataAccess created = new BaseDataAccess(this.path, "Library");
+            new BaseDataAccess(this.path, "Library");
             Assert.Equal("Library", XElement.Load(this.path).Name.LocalName);
 
             File.WriteAllText(this.path, Books);

@@ -343,8 +343,8 @@ namespace Xmlawy
                     {
                         foreach (XElement elem in element.Elements())
                         {
-                            if ((string)element.Element(this.objectToCompare) == this.objectToCompareValue
-                                && elem.Name.LocalName == this.objectToSet)
+                            if (elem.Name.LocalName == this.objectToSet
+                                && (string)element.Element(this.objectToCompare) == this.objectToCompareValue)
                             {
                                 elem.SetValue(this.objectToSetValue);
                             }
