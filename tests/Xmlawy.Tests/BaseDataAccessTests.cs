@@ -26,6 +26,10 @@ namespace Xmlawy.Tests
             File.WriteAllText(this.path, Books);
             BaseDataAccess loaded = new BaseDataAccess(this.path, "Other");
             Assert.Equal(XElement.Parse(Books).ToString(), loaded.XmlString);
+
+            File.WriteAllText(this.path, Books.Replace("</Library>", string.Empty));
+            Assert.ThrowsAny<System.Xml.XmlException>(() => new BaseDataAccess(this.path, "Library"));
+            Assert.Equal(Books.Replace("</Library>", string.Empty), File.ReadAllText(this.path));
         }
 
         [Fact]
@@ -44,7 +48,8 @@ namespace Xmlawy.Tests
             BaseDataAccess store = new BaseDataAccess(this.path, "Library");
 
             Assert.True(store.Insert(new Note { Text = "draft", Pages = 3 }).Execute());
-            Assert.Equal("<Library><Note><Text>draft</Text><Pages>3</Pages></Note></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
+            Assert.True(store.Insert(new Note { Pages = 4 }).Execute());
+            Assert.Equal("<Library><Note><Text>draft</Text><Pages>3</Pages></Note><Note><Text></Text><Pages>4</Pages></Note></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
         }
 
         [Fact]
@@ -54,8 +59,9 @@ namespace Xmlawy.Tests
             BaseDataAccess store = new BaseDataAccess(this.path, "Library");
 
             Assert.True(store.Insert(new BaseDataObject("Book", new BaseDataObject("Title", "Ulysses"))).Into("Shelf").Execute());
+            Assert.True(store.Insert(new BaseDataObject("Tag", "a")).Execute());
             Assert.True(new BaseDataAccess(this.path, "Library").Insert(new BaseDataObject("Genre", "fiction")).Into("Book").Execute());
-            Assert.Equal("<Library><Shelf><Book><Title>Ulysses</Title></Book></Shelf><Book><Title>Dune</Title><Genre>fiction</Genre></Book></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
+            Assert.Equal("<Library><Shelf><Book><Title>Ulysses</Title></Book></Shelf><Book><Title>Dune</Title><Genre>fiction</Genre></Book><Tag>a</Tag></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
         }
 
         [Fact]
@@ -65,6 +71,7 @@ namespace Xmlawy.Tests
             BaseDataAccess store = new BaseDataAccess(this.path, "Library");
 
             Assert.True(store.Update("Book").Set("Year").EqualTo("1966").Where("Title").IsEqualTo("Dune").Execute());
+            Assert.True(store.Update("Book").Set("Year").EqualTo("0").Execute());
             Assert.True(store.Update("Book").Set("Title").EqualTo("Emma!").Where("Title").IsEqualTo("Emma").Execute());
             Assert.Equal("<Library><Book><Title>Dune</Title><Year>1966</Year></Book><Book><Year>1000</Year></Book><Book><Title>Emma!</Title><Year>1815</Year></Book></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
         }
@@ -78,7 +85,9 @@ namespace Xmlawy.Tests
             Assert.True(new BaseDataAccess(this.path, "Library").Delete("Tag").Where("Tag").IsEqualTo("a").Execute());
             Assert.Equal("<Library><Book><Title>Dune</Title></Book><Tag>b</Tag></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
 
-            Assert.True(new BaseDataAccess(this.path, "Library").Delete("Book").Execute());
+            BaseDataAccess store = new BaseDataAccess(this.path, "Library");
+            Assert.True(store.Update("Book").Set("Title").EqualTo("Emma").Where("Title").IsEqualTo("Emma").Execute());
+            Assert.True(store.Delete("Book").Execute());
             Assert.Equal("<Library><Tag>b</Tag></Library>", XElement.Load(this.path).ToString(SaveOptions.DisableFormatting));
         }
 
@@ -104,6 +113,7 @@ namespace Xmlawy.Tests
             Assert.Equal("1815", emma.Childs[1].Value);
             Assert.Equal("b", Assert.Single(store.Select("Tag").Where("Title").IsEqualTo("b").ExecuteSelect<BaseDataObject>()).Value);
             Assert.Empty(store.Select("Book").Where("Author").IsEqualTo("Emma").ExecuteSelect<BaseDataObject>());
+            Assert.Equal(2, store.Select("Book").ExecuteSelect<BaseDataObject>().Count);
         }
 
         [Fact]

@@ -134,6 +134,7 @@ namespace Xmlawy
         {
             this.commandType = EnumCommandType.Insert;
             this.objectToInsert = dataObject;
+            this.objectToInsertInto = null;
 
             return this;
         }
@@ -143,6 +144,7 @@ namespace Xmlawy
         {
             this.commandType = EnumCommandType.Insert;
             this.isGenericInsert = true;
+            this.objectToInsertInto = null;
             List<BaseDataObject> tempChilds = new List<BaseDataObject>();
 
             Type generic = objectToInsert.GetType();
@@ -152,7 +154,7 @@ namespace Xmlawy
             {
                 if (props[i].PropertyType == typeof(int) || props[i].PropertyType == typeof(string))
                 {
-                    tempChilds.Add(new BaseDataObject(props[i].Name, props[i].GetValue(objectToInsert, null).ToString()));
+                    tempChilds.Add(new BaseDataObject(props[i].Name, Convert.ToString(props[i].GetValue(objectToInsert, null))));
                 }
             }
 
@@ -173,6 +175,8 @@ namespace Xmlawy
         {
             this.commandType = EnumCommandType.Update;
             this.objectToUpdate = nodeName;
+            this.objectToCompare = null;
+            this.objectToCompareValue = null;
 
             return this;
         }
@@ -209,6 +213,8 @@ namespace Xmlawy
         {
             this.commandType = EnumCommandType.Delete;
             this.objectToDelete = nodeName;
+            this.objectToCompare = null;
+            this.objectToCompareValue = null;
 
             return this;
         }
@@ -217,6 +223,8 @@ namespace Xmlawy
         {
             this.commandType = EnumCommandType.Select;
             this.objectToSelect = nodeName;
+            this.objectToCompare = null;
+            this.objectToCompareValue = null;
 
             return this;
         }
@@ -273,7 +281,7 @@ namespace Xmlawy
                 this.records = XElement.Load(this.path);
                 this.documentCreated = true;
             }
-            catch
+            catch (System.IO.FileNotFoundException)
             {
                 this.documentCreated = false;
             }
