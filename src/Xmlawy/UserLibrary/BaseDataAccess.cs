@@ -295,9 +295,7 @@ namespace Xmlawy
 
         private void DoInsertInto(string parentNodeName, BaseDataObject dataObject)
         {
-            IEnumerable<XElement> temp = from o in this.records.Elements(parentNodeName) select o;
-
-            foreach (XElement elem in temp)
+            foreach (XElement elem in this.records.Elements(parentNodeName))
             {
                 elem.Add(GetElement(dataObject));
             }
@@ -321,18 +319,14 @@ namespace Xmlawy
                 tempChilds.Add(GetElement(dataObject.Childs[i]));
             }
 
-            XElement el = null;
-
             if (tempChilds.Count > 0)
             {
-                el = new XElement(dataObject.Name, tempAttributes.ToArray(), tempChilds.ToArray());
+                return new XElement(dataObject.Name, tempAttributes.ToArray(), tempChilds.ToArray());
             }
             else
             {
-                el = new XElement(dataObject.Name, dataObject.Value, tempAttributes.ToArray());
+                return new XElement(dataObject.Name, dataObject.Value, tempAttributes.ToArray());
             }
-
-            return el;
         }
 
         private void DoUpdate()
@@ -343,9 +337,7 @@ namespace Xmlawy
                 && !string.IsNullOrEmpty(this.objectToCompare)
                 && !string.IsNullOrEmpty(this.objectToCompareValue))
             {
-                IEnumerable<XElement> temp = from o in this.records.Elements(this.objectToUpdate) select o;
-
-                foreach (XElement element in temp)
+                foreach (XElement element in this.records.Elements(this.objectToUpdate))
                 {
                     if (element.HasElements)
                     {
@@ -378,7 +370,7 @@ namespace Xmlawy
                 && !string.IsNullOrEmpty(this.objectToCompare)
                 && !string.IsNullOrEmpty(this.objectToCompareValue))
             {
-                IEnumerable<XElement> selectedList = from o in this.records.Elements(this.objectToDelete) select o;
+                IEnumerable<XElement> selectedList = this.records.Elements(this.objectToDelete);
 
                 if (selectedList.ToList().Count < 1)
                 {
@@ -399,8 +391,7 @@ namespace Xmlawy
             }
             else if (!string.IsNullOrEmpty(this.objectToDelete))
             {
-                IEnumerable<XElement> temp = from o in this.records.Elements(this.objectToDelete) select o;
-                temp.Remove();
+                this.records.Elements(this.objectToDelete).Remove();
                 this.records.Save(this.path);
             }
         }
