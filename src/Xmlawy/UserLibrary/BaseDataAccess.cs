@@ -145,21 +145,20 @@ namespace Xmlawy
             this.commandType = EnumCommandType.Insert;
             this.isGenericInsert = true;
             this.objectToInsertInto = null;
-            List<BaseDataObject> tempChilds = new List<BaseDataObject>();
+            List<BaseDataObject> childs = new List<BaseDataObject>();
 
-            Type generic = objectToInsert.GetType();
-            PropertyInfo[] props = generic.GetProperties();
+            Type type = objectToInsert.GetType();
+            PropertyInfo[] properties = type.GetProperties();
 
-            for (int i = 0; i < props.Length; i++)
+            for (int i = 0; i < properties.Length; i++)
             {
-                if (props[i].PropertyType == typeof(int) || props[i].PropertyType == typeof(string))
+                if (properties[i].PropertyType == typeof(int) || properties[i].PropertyType == typeof(string))
                 {
-                    tempChilds.Add(new BaseDataObject(props[i].Name, Convert.ToString(props[i].GetValue(objectToInsert, null))));
+                    childs.Add(new BaseDataObject(properties[i].Name, Convert.ToString(properties[i].GetValue(objectToInsert, null))));
                 }
             }
 
-            BaseDataObject dataObject = new BaseDataObject(generic.Name, tempChilds);
-            this.objectToInsert = dataObject;
+            this.objectToInsert = new BaseDataObject(type.Name, childs);
 
             return this;
         }
@@ -295,9 +294,9 @@ namespace Xmlawy
 
         private void DoInsertInto(string parentNodeName, BaseDataObject dataObject)
         {
-            foreach (XElement elem in this.records.Elements(parentNodeName))
+            foreach (XElement parent in this.records.Elements(parentNodeName))
             {
-                elem.Add(GetElement(dataObject));
+                parent.Add(GetElement(dataObject));
             }
 
             this.records.Save(this.path);
@@ -305,27 +304,27 @@ namespace Xmlawy
 
         private XElement GetElement(BaseDataObject dataObject)
         {
-            List<XAttribute> tempAttributes = new List<XAttribute>();
+            List<XAttribute> attributes = new List<XAttribute>();
 
             for (int i = 0; i < dataObject.Attributes.Count; i++)
             {
-                tempAttributes.Add(new XAttribute(dataObject.Attributes[i].Name, dataObject.Attributes[i].Value));
+                attributes.Add(new XAttribute(dataObject.Attributes[i].Name, dataObject.Attributes[i].Value));
             }
 
-            List<XElement> tempChilds = new List<XElement>();
+            List<XElement> childs = new List<XElement>();
 
             for (int i = 0; i < dataObject.Childs.Count; i++)
             {
-                tempChilds.Add(GetElement(dataObject.Childs[i]));
+                childs.Add(GetElement(dataObject.Childs[i]));
             }
 
-            if (tempChilds.Count > 0)
+            if (childs.Count > 0)
             {
-                return new XElement(dataObject.Name, tempAttributes.ToArray(), tempChilds.ToArray());
+                return new XElement(dataObject.Name, attributes.ToArray(), childs.ToArray());
             }
             else
             {
-                return new XElement(dataObject.Name, dataObject.Value, tempAttributes.ToArray());
+                return new XElement(dataObject.Name, dataObject.Value, attributes.ToArray());
             }
         }
 
@@ -341,12 +340,12 @@ namespace Xmlawy
                 {
                     if (element.HasElements)
                     {
-                        foreach (XElement elem in element.Elements())
+                        foreach (XElement child in element.Elements())
                         {
-                            if (elem.Name.LocalName == this.objectToSet
+                            if (child.Name.LocalName == this.objectToSet
                                 && (string)element.Element(this.objectToCompare) == this.objectToCompareValue)
                             {
-                                elem.SetValue(this.objectToSetValue);
+                                child.SetValue(this.objectToSetValue);
                             }
                         }
                     }
@@ -396,35 +395,35 @@ namespace Xmlawy
             }
         }
 
-        private void FillChildObjects<T>(ref T parentDataObject, IEnumerable<XElement> root)
+        private void FillChildObjects<T>(ref T parentDataObject, IEnumerable<XElement> elements)
             where T : BaseDataObject, new()
         {
-            foreach (XElement element in root)
+            foreach (XElement element in elements)
             {
-                T tempDataObject = new T();
-                tempDataObject.Name = element.Name.LocalName;
-                List<XmlAttribute> tempAttributes = new List<XmlAttribute>();
+                T childDataObject = new T();
+                childDataObject.Name = element.Name.LocalName;
+                List<XmlAttribute> attributes = new List<XmlAttribute>();
 
                 if (element.HasAttributes)
                 {
-                    foreach (XAttribute xa in element.Attributes())
+                    foreach (XAttribute attribute in element.Attributes())
                     {
-                        tempAttributes.Add(new XmlAttribute(xa.Name.LocalName, xa.Value));
+                        attributes.Add(new XmlAttribute(attribute.Name.LocalName, attribute.Value));
                     }
                 }
 
-                tempDataObject.Attributes = tempAttributes;
+                childDataObject.Attributes = attributes;
 
                 if (element.HasElements)
                 {
-                    this.FillChildObjects<T>(ref tempDataObject, element.Elements());
+                    this.FillChildObjects<T>(ref childDataObject, element.Elements());
                 }
                 else
                 {
-                    tempDataObject.Value = element.Value;
+                    childDataObject.Value = element.Value;
                 }
 
-                parentDataObject.Childs.Add(tempDataObject);
+                parentDataObject.Childs.Add(childDataObject);
             }
         }
     }
